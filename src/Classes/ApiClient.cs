@@ -1,4 +1,3 @@
-using Электронная_Фармация.Classes.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,0 +1,33 @@
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Электронная_Фармация.Forms;
+
+namespace ElectronicPharmacy.Tests
+{
+    public class SqlDebugTests : TestProfile
+    {
+        [Fact]
+        public void TemplateSelectFillsTheGridAndAChangeBindsItsParameter()
+        {
+            Show(new FCheckDatabaseIntegrary());
+            var debug = Show(new FDebug());
+            var templates = Find<ListBox>(debug, "listTemplates");
+            var sql = Find<RichTextBox>(debug, "RTXT_Sql");
+
+            templates.SelectedIndex = templates.Items.IndexOf("Список таблиц");
+            Find<Button>(debug, "btnExecuteSelectSqlScript").PerformClick();
+            var tables = (DataTable)Find<DataGridView>(debug, "dgvSelectCommand").DataSource;
+            Assert.Contains(tables.Rows.Cast<DataRow>(), r => (string)r[0] == "PriceList");
+
+            sql.Text = "INSERT INTO Suppliers (codeSuppliers, SuppliersName) VALUES (1, @name);";
+            Find<Button>(debug, "btnScanParams").PerformClick();
+            Find<TextBox>(debug, "param_name").Text = "Фармаком";
+            Find<Button>(debug, "btnExecuteSqlScript").PerformClick();
+
+            Assert.Equal("Фармаком", Scalar("SELECT SuppliersName FROM Suppliers"));
+            Assert.StartsWith("Выполнено. Затронуто строк: 1", Find<Label>(debug, "lblStatus").Text);
+        }
+    }
+}
