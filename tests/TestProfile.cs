@@ -26,6 +26,34 @@ namespace ElectronicPharmacy.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, Guid.NewGuid().ToString("N")));
         }
 
+        private static StandIn.StandInServer _server;
+
+        /// <summary>Starts the stand-in server once and points the program's own settings at it.</summary>
+        protected static string UseServer()
+        {
+            if (_server == null)
+            {
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                _server = new StandIn.StandInServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"));
+                _server.Start(port);
+                Environment.SetEnvironmentVariable("ELF_API_BASE_URL", _server.BaseUrl);
+                Environment.SetEnvironmentVariable("ELF_AI_BASE_URL", _server.BaseUrl + "/ai");
+                Environment.SetEnvironmentVariable("ELF_UPDATE_CHECK_BASE_URL", _server.BaseUrl);
+            }
+            return _server.BaseUrl;
+        }
+
+        protected static async System.Threading.Tasks.Task<ApiClient> SignedInClient()
+        {
+            UseServer();
+            var client = new ApiClient();
+            await client.LoginAsync("apteka", "apteka123");
+            return client;
+        }
+
         public virtual void Dispose()
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())

@@ -497,6 +497,26 @@ namespace Электронная_Фармация.Classes
             }
         }
 
+        public async Task<BuyerOrderCreateResult> CreateBuyerOrderAsync(BuyerOrderRequest request)
+        {
+            EnsureAuthenticated();
+
+            if (request == null)
+                throw new ArgumentNullException(nameof(request));
+
+            string body = JsonSerializer.Serialize(request, JsonOptions);
+            string responseBody = await SendAuthorizedPostAsync("/api/buyer/orders", body, "создание заказа");
+            try
+            {
+                return JsonSerializer.Deserialize<BuyerOrderCreateResult>(responseBody, JsonOptions);
+            }
+            catch (Exception ex)
+            {
+                AppDebugLog.Error("ApiClient", "Не удалось разобрать ответ создания заказа", ex);
+                throw new HttpRequestException($"Некорректный ответ сервера при создании заказа: {ex.Message}", ex);
+            }
+        }
+
         public async Task<BuyerOrderDetailDto> PlaceBuyerOrderAsync(string orderId)
         {
             EnsureAuthenticated();
