@@ -1,10 +1,16 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using Elfisa.UI.Notifications;
 using Xunit;
 using Электронная_Фармация.Classes;
+using Электронная_Фармация.Properties;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -15,15 +21,19 @@ namespace ElectronicPharmacy.Tests
     {
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "ef-tests-" + Guid.NewGuid().ToString("N"));
 
+        private readonly List<System.Windows.Forms.Timer> _timers = new List<System.Windows.Forms.Timer>();
+
         static TestProfile()
         {
             Environment.SetEnvironmentVariable("HOME", Root);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            AppServices.Initialize(new ToastService());
         }
 
         protected TestProfile()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, Guid.NewGuid().ToString("N")));
+            Settings.Default.Reset();
         }
 
         private static StandIn.StandInServer _server;
@@ -56,6 +66,8 @@ namespace ElectronicPharmacy.Tests
 
         public virtual void Dispose()
         {
+            foreach (var timer in _timers)
+                timer.Dispose();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 form.Dispose();
         }
@@ -80,6 +92,72 @@ namespace ElectronicPharmacy.Tests
             }
         }
 
+        /// <summary>Signs in at the stand-in and saves the token, as HF_Registration does.</summary>
+        protected static void SignIn(string user = "apteka", string password = "apteka123")
+        {
+            UseServer();
+            Settings.Default.stringToken = Task.Run(() => new ApiClient().LoginAsync(user, password)).Result;
+        }
+
+        /// <summary>Continuations of the program's async handlers come back through the message loop, as in the program.</summary>
+        private static void UseUiContext()
+        {
+            if (!(SynchronizationContext.Current is WindowsFormsSynchronizationContext))
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        }
+
+        /// <summary>Pumps the message loop until the condition holds, as the program's async handlers need.</summary>
+        protected static void WaitFor(Func<bool> condition, int timeoutMs = 20000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > timeoutMs)
+                    throw new TimeoutException("The window did not reach the expected state.");
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Hands every modal window that opens from now on to the handler, once, as a user would answer it.</summary>
+        protected void OnModal(Action<Form> handle)
+        {
+            UseUiContext();
+            var handled = new HashSet<Form>();
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (_, __) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !handled.Contains(f)).ToArray())
+                {
+                    handled.Add(form);
+                    form.BeginInvoke((Action)(() => handle(form)));
+                }
+            };
+            timer.Start();
+            _timers.Add(timer);
+        }
+
+        /// <summary>Answers the message boxes with the named button and collects their texts.</summary>
+        protected List<string> AnswerMessageBoxes(string button)
+        {
+            var texts = new List<string>();
+            OnModal(form =>
+            {
+                if (form.Controls.Find("lblMessage", true).FirstOrDefault() is Label message)
+                {
+                    texts.Add(message.Text);
+                    AllButtons(form).First(b => b.Text == button).PerformClick();
+                }
+            });
+            return texts;
+        }
+
+        protected static IEnumerable<Button> AllButtons(Control root) =>
+            root.Controls.Cast<Control>().SelectMany(c => (c is Button b ? new[] { b } : Enumerable.Empty<Button>()).Concat(AllButtons(c)));
+
+        protected static string[] Toasts() =>
+            Application.OpenForms.OfType<NotificationForm>().SelectMany(f => f.Controls.OfType<Label>()).Select(l => l.Text).ToArray();
+
         protected static T Find<T>(Control root, string name) where T : Control
         {
             return (T)root.Controls.Find(name, true).Single();
@@ -88,6 +166,7 @@ namespace ElectronicPharmacy.Tests
         /// <summary>Shows the form and lets its Load and first messages run.</summary>
         protected static T Show<T>(T form) where T : Form
         {
+            UseUiContext();
             form.Show();
             Application.DoEvents();
             return form;

@@ -30,10 +30,11 @@ namespace Электронная_Фармация.HelpForms
 
             if (strLogin.Length>0 && strPassword.Length>0)
             {
-                // A blank setting falls back to the built-in server address. The address is
-                // normalized before use, and the normalized form is what gets saved.
+                // A blank setting falls back to AppConfig.ApiBaseUrl (ELF_API_BASE_URL or the
+                // default address). The address is normalized before use, and the normalized
+                // form is what gets saved.
                 string apiUrl = string.IsNullOrWhiteSpace(Settings.Default.ApiBaseUrl)
-                    ? "https://api.orders.example"
+                    ? AppConfig.ApiBaseUrl
                     : Settings.Default.ApiBaseUrl;
 
                 var loginData = new LoginRequest

@@ -65,7 +65,7 @@ namespace Электронная_Фармация.UserControls
                 return;
 
             _getInvoiceMenuItem = new ToolStripMenuItem("Получить накладную");
-            _getInvoiceMenuItem.Click += (_, __) => RequestInvoiceForSelectedOrder();
+            _getInvoiceMenuItem.Click += async (_, __) => await RequestInvoiceForSelectedOrder();
 
             _ordersMenu = new ContextMenuStrip();
             _ordersMenu.Items.Add(_getInvoiceMenuItem);
@@ -379,7 +379,7 @@ namespace Электронная_Фармация.UserControls
             ApplyOrderFilters();
         }
 
-        private void RequestInvoiceForSelectedOrder()
+        private async System.Threading.Tasks.Task RequestInvoiceForSelectedOrder()
         {
             if (DGVOrders.SelectedRows.Count == 0)
             {
@@ -407,9 +407,9 @@ namespace Электронная_Фармация.UserControls
                 var invoiceSync = new InvoiceSyncService();
                 // Waits for the sync to finish before opening the invoices tab, so the tab shows
                 // the data just fetched.
-                invoiceSync.SyncFromServerAsync().GetAwaiter().GetResult();
+                await invoiceSync.SyncFromServerAsync();
                 ToastNotification.ShowSuccess("Накладные обновлены с сервера.");
-                (FindForm() as ElectroPharmacy)?.OpenInvoicesTab(orderId);
+                (ParentForm as ElectroPharmacy)?.OpenInvoicesTab(orderId);
             }
             catch (Exception ex)
             {
