@@ -146,14 +146,31 @@ namespace ElectronicPharmacy.Tests
                 if (form.Controls.Find("lblMessage", true).FirstOrDefault() is Label message)
                 {
                     texts.Add(message.Text);
-                    AllButtons(form).First(b => b.Text == button).PerformClick();
+                    ButtonWithText(form, button).PerformClick();
                 }
             });
             return texts;
         }
 
-        protected static IEnumerable<Button> AllButtons(Control root) =>
-            root.Controls.Cast<Control>().SelectMany(c => (c is Button b ? new[] { b } : Enumerable.Empty<Button>()).Concat(AllButtons(c)));
+        protected static IEnumerable<T> All<T>(Control root) where T : Control =>
+            root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : Enumerable.Empty<T>()).Concat(All<T>(c)));
+
+        protected static Button ButtonWithText(Control root, string text) => All<Button>(root).First(b => b.Text == text);
+
+        /// <summary>Raises a control's protected event method, as a click or a key press of the user does.</summary>
+        protected static void Raise(Control control, string method, EventArgs args) =>
+            control.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { args.GetType() }, null)
+                .Invoke(control, new object[] { args });
+
+        /// <summary>Signs in and downloads the stand-in's prices with the program's own download window.</summary>
+        protected static void DownloadPrices()
+        {
+            Show(new Электронная_Фармация.Forms.FCheckDatabaseIntegrary());
+            SignIn();
+            var download = Show(new Электронная_Фармация.HelpForms.HF_DownloadDataFromServer());
+            WaitFor(() => Find<Button>(download, "btnCloseThis").Enabled);
+            download.Close();
+        }
 
         protected static string[] Toasts() =>
             Application.OpenForms.OfType<NotificationForm>().SelectMany(f => f.Controls.OfType<Label>()).Select(l => l.Text).ToArray();
