@@ -39,7 +39,7 @@ namespace ElectronicPharmacy.Tests
         }
 
         [Fact]
-        public void AQuantityTypedIntoAnOfferLandsInTheCartTabOverStockAsksAndDotRemoves()
+        public void AQuantityTypedIntoAnOfferLandsInTheCartTabOverStockAsksAndDotRemoves() => OnUiThread(() =>
         {
             var priceList = OpenAspirinOffers();
             var questions = AnswerMessageBoxes("Да");
@@ -57,10 +57,10 @@ namespace ElectronicPharmacy.Tests
             Type(priceList, ".");
             Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM TempOrderItems"));
             Assert.Equal(DBNull.Value, Scalar("SELECT Zakaz FROM PriceList WHERE supplier_price_id = 'sp-1'"));
-        }
+        });
 
         [Fact]
-        public void FormingMakesOneNewOrderPerSupplierAndEmptiesOnlyThisPharmacysCart()
+        public void FormingMakesOneNewOrderPerSupplierAndEmptiesOnlyThisPharmacysCart() => OnUiThread(() =>
         {
             var priceList = OpenAspirinOffers();
             Type(priceList, "3");
@@ -81,6 +81,6 @@ namespace ElectronicPharmacy.Tests
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM TempOrderItems"));
             Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM PriceList WHERE Zakaz IS NOT NULL AND Zakaz <> ''"));
             Assert.Equal(1, Find<TabControl>(priceList, "tabOrderItems").TabCount);
-        }
+        });
     }
 }

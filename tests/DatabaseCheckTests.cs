@@ -7,7 +7,7 @@ namespace ElectronicPharmacy.Tests
     public class DatabaseCheckTests : TestProfile
     {
         [Fact]
-        public void FreshProfileGetsEveryTableAndColumnTheCodeUses()
+        public void FreshProfileGetsEveryTableAndColumnTheCodeUses() => OnUiThread(() =>
         {
             Show(new FCheckDatabaseIntegrary());
 
@@ -18,10 +18,10 @@ namespace ElectronicPharmacy.Tests
                 string[] parts = column.Split('.');
                 Assert.Equal(1L, Scalar($"SELECT COUNT(*) FROM pragma_table_info('{parts[0]}') WHERE name='{parts[1]}'"));
             }
-        }
+        });
 
         [Fact]
-        public void OldCartWithoutConsigneeIsRebuiltKeepingItsRowsUnderTheDefaultPharmacy()
+        public void OldCartWithoutConsigneeIsRebuiltKeepingItsRowsUnderTheDefaultPharmacy() => OnUiThread(() =>
         {
             Show(new FCheckDatabaseIntegrary());
             Execute("DROP TABLE TempOrderItems;" +
@@ -35,6 +35,6 @@ namespace ElectronicPharmacy.Tests
 
             Assert.Equal("Аптека №1", Scalar("SELECT ConsigneeName FROM TempOrderItems WHERE id_PriceList_Item = 7"));
             Assert.Equal(1L, Scalar("SELECT pk FROM pragma_table_info('TempOrderItems') WHERE name = 'ConsigneeName'"));
-        }
+        });
     }
 }

@@ -30,7 +30,7 @@ namespace ElectronicPharmacy.Tests
         }
 
         [Fact]
-        public void ASentOrderBecomesSentAndItsInvoiceOpensFilteredOnItAndExports()
+        public void ASentOrderBecomesSentAndItsInvoiceOpensFilteredOnItAndExports() => OnUiThread(() =>
         {
             DownloadPrices();
             long id = NewOrder(Lenina, "EX-0000077");
@@ -54,13 +54,13 @@ namespace ElectronicPharmacy.Tests
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             AppConfig.SetInvoiceExportPath(folder);
-            string csv = File.ReadAllText(new InvoiceExportService().ExportInvoice(Convert.ToString(Scalar("SELECT idInvoice FROM Invoice"))));
+            string csv = File.ReadAllText(new InvoiceExportService().ExportInvoice(Convert.ToString(Scalar("SELECT idInvoice FROM Invoice WHERE InvoiceNumber = 'EX-0000077'"))));
             Assert.Contains("EX-0000077;", csv);
             Assert.Contains("Парацетамол таб. 500мг №20;", csv);
-        }
+        });
 
         [Fact]
-        public void AnOrderOfAPharmacyWithoutLocationIdIsRefusedAndStaysNew()
+        public void AnOrderOfAPharmacyWithoutLocationIdIsRefusedAndStaysNew() => OnUiThread(() =>
         {
             Show(new Электронная_Фармация.Forms.FCheckDatabaseIntegrary());
             SignIn();
@@ -73,10 +73,10 @@ namespace ElectronicPharmacy.Tests
 
             WaitFor(() => Toasts().Any(t => t.Contains("Location ID")));
             Assert.Equal("НОВЫЙ", Scalar($"SELECT OrderState FROM Orders WHERE Id_Order = {id}"));
-        }
+        });
 
         [Fact]
-        public void OrdersAreFilteredCommentedAndOnlyNewOnesDeleted()
+        public void OrdersAreFilteredCommentedAndOnlyNewOnesDeleted() => OnUiThread(() =>
         {
             Show(new Электронная_Фармация.Forms.FCheckDatabaseIntegrary());
             long fresh = NewOrder(Lenina, "EX-0000081");
@@ -113,6 +113,6 @@ namespace ElectronicPharmacy.Tests
             Assert.Single(questions);
             Assert.Equal(0L, Scalar($"SELECT COUNT(*) FROM Orders WHERE Id_Order = {fresh}"));
             Assert.Equal(1L, Scalar($"SELECT COUNT(*) FROM Orders WHERE Id_Order = {sent}"));
-        }
+        });
     }
 }

@@ -9,7 +9,7 @@ namespace ElectronicPharmacy.Tests
     public class SqlDebugTests : TestProfile
     {
         [Fact]
-        public void TemplateSelectFillsTheGridAndAChangeBindsItsParameter()
+        public void TemplateSelectFillsTheGridAndAChangeBindsItsParameter() => OnUiThread(() =>
         {
             Show(new FCheckDatabaseIntegrary());
             var debug = Show(new FDebug());
@@ -28,6 +28,6 @@ namespace ElectronicPharmacy.Tests
 
             Assert.Equal("Фармаком", Scalar("SELECT SuppliersName FROM Suppliers"));
             Assert.StartsWith("Выполнено. Затронуто строк: 1", Find<Label>(debug, "lblStatus").Text);
-        }
+        });
     }
 }

@@ -12,7 +12,7 @@ namespace ElectronicPharmacy.Tests
     public class StartTests : TestProfile
     {
         [Fact]
-        public void FreshProfileStartsThroughTheChecksAndSignInToTheMainWindow()
+        public void FreshProfileStartsThroughTheChecksAndSignInToTheMainWindow() => OnUiThread(() =>
         {
             UseServer();
             bool mainShown = false, ordersReachable = false;
@@ -48,6 +48,6 @@ namespace ElectronicPharmacy.Tests
             Assert.NotEmpty(Settings.Default.stringToken);
             Assert.False(Settings.Default.UpgradeSettings);
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'TempOrderItems'"));
-        }
+        });
     }
 }

@@ -22,12 +22,39 @@ namespace ElectronicPharmacy.Tests
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "ef-tests-" + Guid.NewGuid().ToString("N"));
 
         private readonly List<System.Windows.Forms.Timer> _timers = new List<System.Windows.Forms.Timer>();
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiWork = new System.Collections.Concurrent.BlockingCollection<Action>();
 
         static TestProfile()
         {
             Environment.SetEnvironmentVariable("HOME", Root);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
             AppServices.Initialize(new ToastService());
+            // Windows Forms under Mono posts every async continuation to the thread that made the first control,
+            // so all windows of the tests live on this one thread, as in the program.
+            var ui = new Thread(() =>
+            {
+                foreach (Action work in UiWork.GetConsumingEnumerable())
+                    work();
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
+
+        protected static void OnUiThread(Action body)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                UiWork.Add(() =>
+                {
+                    try { body(); }
+                    catch (Exception ex) { error = ex; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         protected TestProfile()
@@ -64,13 +91,13 @@ namespace ElectronicPharmacy.Tests
             return client;
         }
 
-        public virtual void Dispose()
+        public virtual void Dispose() => OnUiThread(() =>
         {
             foreach (var timer in _timers)
                 timer.Dispose();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 form.Dispose();
-        }
+        });
 
         protected static object Scalar(string sql)
         {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xunit;
 using Электронная_Фармация.Classes;
 
@@ -5,8 +8,14 @@ namespace ElectronicPharmacy.Tests
 {
     public class UpdateTests : TestProfile
     {
+        private sealed class Steps : IProgress<string>
+        {
+            public readonly List<string> Seen = new List<string>();
+            public void Report(string value) => Seen.Add(value);
+        }
+
         [Fact]
-        public void TheCurrentVersionNeedsNoUpdateAndAnOlderOneGetsTheReleaseZip()
+        public void TheCurrentVersionNeedsNoUpdateAndAnOlderOneGetsTheReleaseZip() => OnUiThread(() =>
         {
             UseServer();
 
@@ -17,6 +26,19 @@ namespace ElectronicPharmacy.Tests
             var older = UpdateChecker.CheckForUpdate(null, null, null, "0.9.0");
             Assert.True(older.UpdateRequired);
             Assert.EndsWith(".zip", older.DownloadUrl);
+        });
+
+        [Fact]
+        public async Task TheReleaseIsDownloadedUnpackedAndHandedToTheUpdaterScript()
+        {
+            UseServer();
+            var update = UpdateChecker.CheckForUpdate(null, null, null, "0.9.0");
+            var steps = new Steps();
+
+            // The updater is a Windows script: starting it is where the job ends here, whether or not this machine can run it.
+            await Record.ExceptionAsync(() => AutoUpdater.ApplyUpdateAsync(update, steps));
+
+            Assert.Equal(new[] { "Скачивание обновления...", "Распаковка...", "Подготовка перезапуска..." }, steps.Seen);
         }
     }
 }
