@@ -17,6 +17,12 @@ namespace ElectronicPharmacy.Tests
             var sql = Find<RichTextBox>(debug, "RTXT_Sql");
 
             templates.SelectedIndex = templates.Items.IndexOf("Список таблиц");
+            System.Threading.Thread.Sleep(300);
+            Application.DoEvents();
+            sql.Select(0, 6);
+            Assert.Equal(System.Drawing.Color.Blue.ToArgb(), sql.SelectionColor.ToArgb());
+            sql.Select(sql.Text.IndexOf("'view'"), 6);
+            Assert.Equal(System.Drawing.Color.DarkRed.ToArgb(), sql.SelectionColor.ToArgb());
             Find<Button>(debug, "btnExecuteSelectSqlScript").PerformClick();
             var tables = (DataTable)Find<DataGridView>(debug, "dgvSelectCommand").DataSource;
             Assert.Contains(tables.Rows.Cast<DataRow>(), r => (string)r[0] == "PriceList");
