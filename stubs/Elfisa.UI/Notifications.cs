@@ -16,6 +16,8 @@ namespace Elfisa.UI.Notifications
 
     public class NotificationForm : Form
     {
+        private System.Threading.Timer _closeTimer;
+
         public NotificationForm(string title, string message, ToastType type, int lifetimeMs)
         {
             FormBorderStyle = FormBorderStyle.None;
@@ -31,9 +33,14 @@ namespace Elfisa.UI.Notifications
             Controls.Add(new Label { Text = message, Dock = DockStyle.Fill, ForeColor = Color.White, Padding = new Padding(10) });
             Controls.Add(new Label { Text = title, Dock = DockStyle.Top, Height = 22, ForeColor = Color.White, Font = new Font(Font, FontStyle.Bold) });
 
-            var timer = new Timer { Interval = lifetimeMs };
-            timer.Tick += (_, __) => { timer.Dispose(); Close(); };
-            Shown += (_, __) => timer.Start();
+            // A thread timer and Dispose: under Mono a window timer made in another window's modal loop may never
+            // tick, and Close is ignored while another window is modal.
+            HandleCreated += (_, __) => _closeTimer = new System.Threading.Timer(_ =>
+            {
+                try { BeginInvoke((Action)Dispose); }
+                catch (InvalidOperationException) { }
+            }, null, lifetimeMs, System.Threading.Timeout.Infinite);
+            Disposed += (_, __) => _closeTimer?.Dispose();
         }
     }
 
