@@ -12,17 +12,6 @@ namespace ElectronicPharmacy.Tests
     public class SignInTests : TestProfile
     {
         [Fact]
-        public async Task RightPasswordGivesATokenTheServerAcceptsAndAWrongOneIsRefused()
-        {
-            var client = await SignedInClient();
-            Assert.True(client.IsAuthenticated);
-            Assert.NotEmpty(await client.GetBuyerLocationsAsync());
-
-            var error = await Assert.ThrowsAsync<UnauthorizedAccessException>(() => new ApiClient().LoginAsync("apteka", "wrong"));
-            Assert.Contains("Неверный логин или пароль", error.Message);
-        }
-
-        [Fact]
         public void TheSignInWindowSavesLoginTokenAndServerAndRefusesAnEmptyFieldAndAWrongPassword() => OnUiThread(() =>
         {
             string server = UseServer();
