@@ -90,8 +90,6 @@ namespace Электронная_Фармация.Classes
                 richTextBox.ForeColor = theme.TextPrimary;
                 richTextBox.BorderStyle = BorderStyle.None;
                 richTextBox.Font = theme.FontRegular13;
-                // Every themed RichTextBox becomes read-only.
-                richTextBox.ReadOnly = true;
             }
             else if (control is NumericUpDown numeric)
             {
