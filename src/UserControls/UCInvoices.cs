@@ -290,11 +290,10 @@ where date(i.[InvoiceDate]) between date(@dateFrom) and date(@dateTo)";
             Controls.Add(panelToolbar);
             panelToolbar.BringToFront();
             // PContentInvoice was anchored below the designer's single toolbar row. Docking it as
-            // Fill lets it take whatever height the docked toolbar leaves. The BringToFront calls
-            // set the z-order that docking follows.
+            // Fill lets it take whatever height the docked toolbar leaves. Docking lays out from the
+            // back of the z-order, so the toolbar stays behind and the Fill panel comes to the front.
             PContentInvoice.Dock = DockStyle.Fill;
             PContentInvoice.BringToFront();
-            panelToolbar.BringToFront();
             // Both resizes re-run the layout, because the toolbar height depends on how many rows
             // the current width needs.
             panelToolbar.Resize += (_, __) => ApplyToolbarLayout();

@@ -163,8 +163,8 @@ namespace Электронная_Фармация.UserControls
                 header.ApplyTheme(Elfisa.UI.Theming.ThemeManager.Colors, true);
                 header.Dock = DockStyle.Top;
                 POrderInfo.Controls.Add(header);
-                tabOrderItems.SendToBack();
-                header.BringToFront();
+                header.SendToBack();
+                tabOrderItems.BringToFront();
             }
         }
 
