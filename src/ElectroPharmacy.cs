@@ -46,7 +46,8 @@ namespace Электронная_Фармация
             AddToolbarButton(toolbar, "btnConsignees", "Грузополучатели", (_, __) =>
             {
                 using (var dialog = new FConsignees())
-                    dialog.ShowDialog(this);
+                    if (dialog.ShowDialog(this) == DialogResult.OK && !string.IsNullOrWhiteSpace(dialog.SelectedConsigneeNameAfterSave))
+                        showMePriceList(dialog.SelectedConsigneeNameAfterSave);
             });
             AddToolbarButton(toolbar, "btnRegistration", "Регистрация", (_, __) =>
             {
@@ -78,6 +79,12 @@ namespace Электронная_Фармация
             {
                 if (tabMain.SelectedTab == tabOrders)
                     ShowOrders();
+            };
+            // The order filter of OpenInvoicesTab holds only until the user leaves the invoices tab.
+            tabMain.Deselected += (_, e) =>
+            {
+                if (e.TabPage == tabInvoices)
+                    _invoices.SetSourceOrderFilter(null);
             };
 
             Controls.Add(tabMain);
