@@ -209,7 +209,7 @@ namespace StandIn
                 ["global_sign"] = (string)request["global_sign"],
                 ["buyer_id"] = buyer,
                 ["total_amount"] = total,
-                ["created_at"] = DateTime.Now.ToString("s", CultureInfo.InvariantCulture),
+                ["created_at"] = DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "Z",
                 ["placed_at"] = null,
                 ["comment"] = (string)request["comment"],
                 ["location_address"] = (string)location["address"],
@@ -230,7 +230,7 @@ namespace StandIn
             if (context.Request.HttpMethod == "POST" && parts.Length == 5 && parts[4] == "place")
             {
                 order["status"] = "Placed";
-                order["placed_at"] = DateTime.Now.ToString("s", CultureInfo.InvariantCulture);
+                order["placed_at"] = DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "Z";
             }
             else if (context.Request.HttpMethod != "GET" || parts.Length != 4)
             {
