@@ -33,8 +33,8 @@ namespace ElectronicPharmacy.Tests
         private static DataGridView CartTab(UCPriceList priceList, string tab)
         {
             var tabs = Find<TabControl>(priceList, "tabOrderItems");
-            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == tab);
-            Application.DoEvents();
+            Assert.Same(tabs, Click(tabs, tabs.GetTabRect(tabs.TabPages.IndexOf(tabs.TabPages.Cast<TabPage>().Single(p => p.Text == tab)))));
+            Assert.Equal(tab, tabs.SelectedTab.Text);
             return Find<DataGridView>(tabs.SelectedTab, "dgvCartItems");
         }
 

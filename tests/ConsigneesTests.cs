@@ -13,26 +13,38 @@ namespace ElectronicPharmacy.Tests
         private const string Mira = "Аптека на Мира, пр. Мира, 15";
 
         [Fact]
-        public void ThePharmaciesArePulledFilteredEditedAndOneMadeDefault() => OnUiThread(() =>
+        public void ThePharmaciesArePulledFilteredEditedAndTheSavedOneOpensInTheMainWindow() => OnUiThread(() =>
         {
             Show(new FCheckDatabaseIntegrary());
             SignIn();
-            var window = Show(new FConsignees());
-            var grid = Find<DataGridView>(window, "dgvConsignees");
-            WaitFor(() => grid.Rows.Count == 2);
+            var main = Show(new Электронная_Фармация.ElectroPharmacy());
+            object[] filtered = null;
+            long madeDefault = 0;
+            OnModal(window =>
+            {
+                if (!(window is FConsignees))
+                    return;
+                var grid = Find<DataGridView>(window, "dgvConsignees");
+                WaitFor(() => grid.Rows.Count == 2);
+                var search = Find<TextBox>(window, "txtInteractiveShowMeConsignees");
+                search.Text = "Мира";
+                Raise(search, "OnKeyPress", new KeyPressEventArgs((char)Keys.Enter));
+                filtered = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Наименование"].Value).ToArray();
 
-            var search = Find<TextBox>(window, "txtInteractiveShowMeConsignees");
-            search.Text = "Мира";
-            Raise(search, "OnKeyPress", new KeyPressEventArgs((char)Keys.Enter));
-            Assert.Equal(Mira, grid.Rows.Cast<DataGridViewRow>().Single().Cells["Наименование"].Value);
+                grid.CurrentCell = grid.Rows[0].Cells["Наименование"];
+                Find<Button>(window, "btnSetDefault").PerformClick();
+                madeDefault = System.Convert.ToInt64(Scalar($"SELECT ConsigneesUseAsDefault FROM Consignees WHERE ConsigneesName = '{Mira}'"));
+                ((DataTable)grid.DataSource).Rows[0]["Адрес"] = "пр. Мира, 15, вход со двора";
+                Find<Button>(window, "btnSave").PerformClick();
+            });
 
-            grid.CurrentCell = grid.Rows[0].Cells["Наименование"];
-            Find<Button>(window, "btnSetDefault").PerformClick();
-            Assert.Equal(1L, System.Convert.ToInt64(Scalar($"SELECT ConsigneesUseAsDefault FROM Consignees WHERE ConsigneesName = '{Mira}'")));
+            Find<Button>(main, "btnConsignees").PerformClick();
 
-            ((DataTable)grid.DataSource).Rows[0]["Адрес"] = "пр. Мира, 15, вход со двора";
-            Find<Button>(window, "btnSave").PerformClick();
+            Assert.Equal(new object[] { Mira }, filtered);
+            Assert.Equal(1L, madeDefault);
             Assert.Equal("пр. Мира, 15, вход со двора", Scalar($"SELECT ConsigneesAddress FROM Consignees WHERE ConsigneesName = '{Mira}'"));
+            Assert.Equal(Mira, All<UCPriceList>(main).Single().ConsigneeName);
+            Assert.Equal("tabPriceList", Find<TabControl>(main, "tabMain").SelectedTab.Name);
         });
 
         [Fact]

@@ -49,14 +49,23 @@ namespace ElectronicPharmacy.Tests
             Find<DataGridView>(orders, "DGVOrders").ContextMenuStrip.Items[0].PerformClick();
             WaitFor(() => tabs.SelectedTab.Name == "tabInvoices");
             Assert.Equal(remote, Scalar("SELECT CAST(SourceOrderId AS TEXT) FROM Invoice WHERE InvoiceNumber = 'EX-0000077'"));
-            Assert.Equal(1, Find<DataGridView>(main, "dgvInvoice").Rows.Count);
+            var invoices = Find<DataGridView>(main, "dgvInvoice");
+            Assert.Equal(1, invoices.Rows.Count);
 
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             AppConfig.SetInvoiceExportPath(folder);
-            string csv = File.ReadAllText(new InvoiceExportService().ExportInvoice(Convert.ToString(Scalar("SELECT idInvoice FROM Invoice WHERE InvoiceNumber = 'EX-0000077'"))));
+            Assert.Same(invoices, Click(invoices, invoices.GetRowDisplayRectangle(0, false)));
+            invoices.ContextMenuStrip.Items[0].PerformClick();
+            string csv = File.ReadAllText(Directory.GetFiles(folder).Single());
             Assert.Contains("EX-0000077;", csv);
             Assert.Contains("Парацетамол таб. 500мг №20;", csv);
+
+            // Once the user leaves the tab, the invoices of the period are listed again, not only this order's.
+            Execute($"INSERT INTO Invoice (InvoiceNumber, InvoiceDate, CodeSupplier, CodeConsignees, InvoiceSum, SourceOrderId) VALUES ('EX-0000079', '{DateTime.Now:yyyy-MM-dd}', 0, 0, '95.00', 'other')");
+            Click(tabs, tabs.GetTabRect(0));
+            Click(tabs, tabs.GetTabRect(2));
+            Assert.Equal(2, invoices.Rows.Count);
         });
 
         [Fact]
@@ -94,8 +103,10 @@ namespace ElectronicPharmacy.Tests
             {
                 if (form is Электронная_Фармация.HelpForms.HF_Comment)
                 {
-                    Find<RichTextBox>(form, "rtxtComment").Text = "Доставить до 10:00";
-                    Find<Button>(form, "btnAddComment").PerformClick();
+                    var comment = Find<RichTextBox>(form, "rtxtComment");
+                    TypeInto(comment, "Доставить до 10:00");
+                    // A box that took no typing is cancelled, so the test fails on the comment instead of waiting on the warning.
+                    Find<Button>(form, comment.Text.Length > 0 ? "btnAddComment" : "btnCancel").PerformClick();
                 }
             });
             var questions = AnswerMessageBoxes("Да");

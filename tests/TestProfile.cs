@@ -83,14 +83,6 @@ namespace ElectronicPharmacy.Tests
             return _server.BaseUrl;
         }
 
-        protected static async System.Threading.Tasks.Task<ApiClient> SignedInClient()
-        {
-            UseServer();
-            var client = new ApiClient();
-            await client.LoginAsync("apteka", "apteka123");
-            return client;
-        }
-
         public virtual void Dispose() => OnUiThread(() =>
         {
             foreach (var timer in _timers)
@@ -181,6 +173,29 @@ namespace ElectronicPharmacy.Tests
 
         protected static IEnumerable<T> All<T>(Control root) where T : Control =>
             root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : Enumerable.Empty<T>()).Concat(All<T>(c)));
+
+        /// <summary>Clicks the middle of the area, in the control's coordinates, on whatever control lies on top there, as the mouse does.</summary>
+        protected static Control Click(Control control, System.Drawing.Rectangle area)
+        {
+            var screen = control.PointToScreen(new System.Drawing.Point(area.X + area.Width / 2, area.Y + area.Height / 2));
+            Control hit = control.FindForm();
+            for (Control child; (child = hit.GetChildAtPoint(hit.PointToClient(screen), GetChildAtPointSkip.Invisible)) != null;)
+                hit = child;
+            var point = hit.PointToClient(screen);
+            var args = new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
+            Raise(hit, "OnMouseDown", args);
+            Raise(hit, "OnMouseUp", args);
+            Application.DoEvents();
+            return hit;
+        }
+
+        /// <summary>Types the text into the control as the keyboard does, a character message a key.</summary>
+        protected static void TypeInto(Control control, string text)
+        {
+            var wndProc = control.GetType().GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            foreach (char key in text)
+                wndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x0102, (IntPtr)key, IntPtr.Zero) });
+        }
 
         protected static Button ButtonWithText(Control root, string text) => All<Button>(root).First(b => b.Text == text);
 
