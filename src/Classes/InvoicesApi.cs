@@ -43,8 +43,9 @@ namespace Электронная_Фармация.Classes
                 ? string.Empty
                 : string.Join(", ", detail.Items.Select(i => i.Supplier).Where(s => !string.IsNullOrWhiteSpace(s)).Distinct());
 
-            // The placement date wins over the creation date. If both are null, InvoiceDate is an
-            // empty string.
+            // The placement date wins over the creation date. The server writes UTC; the date is
+            // taken in local time, as the invoice list's period is. If both are null, InvoiceDate
+            // is an empty string.
             DateTime? onDate = detail.PlacedAt ?? detail.CreatedAt;
 
             // A blank local number falls back to the backend order id. A null total becomes "0".
@@ -55,7 +56,7 @@ namespace Электронная_Фармация.Classes
                 InvoiceNumber = string.IsNullOrWhiteSpace(detail.LocalOrderNumber)
                     ? detail.OrderID
                     : detail.LocalOrderNumber,
-                InvoiceDate = onDate.HasValue ? onDate.Value.ToString("yyyy-MM-dd") : string.Empty,
+                InvoiceDate = onDate.HasValue ? onDate.Value.ToLocalTime().ToString("yyyy-MM-dd") : string.Empty,
                 SupplierName = suppliers,
                 ConsigneeName = detail.LocationAddress ?? string.Empty,
                 InvoiceSum = detail.TotalAmount.GetValueOrDefault().ToString(CultureInfo.InvariantCulture),
