@@ -51,6 +51,7 @@ namespace ElectronicPharmacy.Tests
             Assert.Equal(remote, Scalar("SELECT CAST(SourceOrderId AS TEXT) FROM Invoice WHERE InvoiceNumber = 'EX-0000077'"));
             var invoices = Find<DataGridView>(main, "dgvInvoice");
             Assert.Equal(1, invoices.Rows.Count);
+            Assert.Equal(Scalar($"SELECT OrderDate FROM Orders WHERE Id_Order = {id}"), invoices.Rows[0].Cells["Дата"].Value);
 
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);

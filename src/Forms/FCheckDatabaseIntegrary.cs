@@ -88,7 +88,7 @@ namespace Электронная_Фармация.Forms
     create table if not exists [Invoice] (
     [idInvoice] integer primary key AUTOINCREMENT not null,
     [InvoiceNumber] nvarchar(128) not null,
-    [InvoiceDate] integer not null,
+    [InvoiceDate] nvarchar(10) not null,
     [CodeSupplier] integer not null,
     [CodeConsignees] integer not null,
     [SumWithoutNDS] real,
