@@ -44,7 +44,9 @@ namespace ElectronicPharmacy.Tests
             var priceList = OpenAspirinOffers();
             var questions = AnswerMessageBoxes("Да");
 
+            var emptyCart = Find<TabControl>(priceList, "tabOrderItems").TabPages[0];
             Type(priceList, "3");
+            Assert.True(emptyCart.IsDisposed);
             var cart = CartTab(priceList, "ФармТорг");
             Assert.Equal("3", Convert.ToString(cart.Rows.Cast<DataGridViewRow>().Single().Cells["Заказано"].Value));
             Assert.Equal(361.5, Convert.ToDouble(Scalar($"SELECT SummaZakaza FROM TempOrderItems WHERE ConsigneeName = '{Lenina}'")), 2);

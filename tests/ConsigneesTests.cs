@@ -27,6 +27,8 @@ namespace ElectronicPharmacy.Tests
                 var grid = Find<DataGridView>(window, "dgvConsignees");
                 WaitFor(() => grid.Rows.Count == 2);
                 var search = Find<TextBox>(window, "txtInteractiveShowMeConsignees");
+                search.Text = "[*%";
+                Raise(search, "OnKeyPress", new KeyPressEventArgs((char)Keys.Enter));
                 search.Text = "Мира";
                 Raise(search, "OnKeyPress", new KeyPressEventArgs((char)Keys.Enter));
                 filtered = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Наименование"].Value).ToArray();
@@ -62,7 +64,7 @@ namespace ElectronicPharmacy.Tests
                 else if (form is HFConsignees)
                 {
                     var grid = Find<DataGridView>(form, "dgvConsignees");
-                    grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == Mira).Cells[0];
+                    grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == Mira + " 'А'").Cells[0];
                     Find<Button>(form, "btnConfirmConsignee").PerformClick();
                 }
             });
@@ -70,13 +72,16 @@ namespace ElectronicPharmacy.Tests
 
             Find<Button>(main, "btnDownloadPrices").PerformClick();
             Assert.Equal(7L, Scalar("SELECT COUNT(*) FROM PriceList"));
+            // A pharmacy's name may hold an apostrophe.
+            Execute($"UPDATE Consignees SET ConsigneesName = '{Mira} ''А''' WHERE ConsigneesName = '{Mira}'");
             Execute("INSERT INTO TempOrderItems (ConsigneeName, guid_es, es_code, supplier_id, DrugName, SupplierName, Price, Zakaz, SummaZakaza, id_PriceList_Item, supplier_price_id) " +
-                    $"VALUES ('{Mira}', 'es-ibuprofen', 1005, 's-3', 'Ибупрофен таб. 400мг №20', 'МедЛайн', '95', 2, '190', 1, 'sp-6')");
+                    $"VALUES ('{Mira} ''А''', 'es-ibuprofen', 1005, 's-3', 'Ибупрофен таб. 400мг №20', 'МедЛайн', '95', 2, '190', 1, 'sp-6')");
 
             Find<Button>(main, "btnChooseConsignee").PerformClick();
 
             var priceList = All<UCPriceList>(main).Single();
-            Assert.Equal(Mira, priceList.ConsigneeName);
+            Assert.Equal(Mira + " 'А'", priceList.ConsigneeName);
+            Assert.Equal(2.0, System.Convert.ToDouble(Scalar("SELECT Zakaz FROM PriceList WHERE id_PriceList_Item = 1")));
             var names = Find<DataGridView>(priceList, "dgvBrowseNames").Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToArray();
             Assert.Equal(new[] { "Аспирин", "Ибупрофен", "Нурофен", "Парацетамол" }, names);
             Assert.Contains("МедЛайн", Find<TabControl>(priceList, "tabOrderItems").TabPages.Cast<TabPage>().Select(p => p.Text));

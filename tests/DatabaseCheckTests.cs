@@ -35,6 +35,11 @@ namespace ElectronicPharmacy.Tests
 
             Assert.Equal("Аптека №1", Scalar("SELECT ConsigneeName FROM TempOrderItems WHERE id_PriceList_Item = 7"));
             Assert.Equal(1L, Scalar("SELECT pk FROM pragma_table_info('TempOrderItems') WHERE name = 'ConsigneeName'"));
+
+            // A later start leaves the migrated cart and its pharmacies as they are.
+            Execute("UPDATE TempOrderItems SET ConsigneeName = 'Аптека №2'");
+            Show(new FCheckDatabaseIntegrary());
+            Assert.Equal("Аптека №2", Scalar("SELECT ConsigneeName FROM TempOrderItems WHERE id_PriceList_Item = 7"));
         });
     }
 }

@@ -99,6 +99,8 @@ namespace ElectronicPharmacy.Tests
             status.SelectedItem = "ОТПРАВЛЕН";
             Raise(status, "OnSelectionChangeCommitted", EventArgs.Empty);
             Assert.Equal("EX-0000082", grid.Rows.Cast<DataGridViewRow>().Single().Cells["Номер заказа"].Value);
+            Find<DateTimePicker>(orders, "dtpDateFrom").Value = DateTime.Today.AddDays(-1);
+            Assert.Equal("EX-0000082", grid.Rows.Cast<DataGridViewRow>().Single().Cells["Номер заказа"].Value);
 
             OnModal(form =>
             {

@@ -21,6 +21,7 @@ namespace ElectronicPharmacy.Tests
     {
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "ef-tests-" + Guid.NewGuid().ToString("N"));
 
+        private Exception _modalError;
         private readonly List<System.Windows.Forms.Timer> _timers = new List<System.Windows.Forms.Timer>();
         private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiWork = new System.Collections.Concurrent.BlockingCollection<Action>();
 
@@ -89,6 +90,8 @@ namespace ElectronicPharmacy.Tests
                 timer.Dispose();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 form.Dispose();
+            if (_modalError != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(_modalError).Throw();
         });
 
         protected static object Scalar(string sql)
@@ -149,7 +152,12 @@ namespace ElectronicPharmacy.Tests
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !handled.Contains(f)).ToArray())
                 {
                     handled.Add(form);
-                    form.BeginInvoke((Action)(() => handle(form)));
+                    form.BeginInvoke((Action)(() =>
+                    {
+                        // A failing handler closes its window, so the test fails instead of waiting on it.
+                        try { handle(form); }
+                        catch (Exception ex) { _modalError = _modalError ?? ex; form.Close(); }
+                    }));
                 }
             };
             timer.Start();

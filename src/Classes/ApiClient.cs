@@ -67,7 +67,7 @@ namespace Электронная_Фармация.Classes
                     return ParseLoginResponse(response, responseBody);
                 }
             }
-            catch (HttpRequestException ex) when (!ex.Message.StartsWith("Ошибка HTTP"))
+            catch (HttpRequestException ex) when (!ex.Message.StartsWith("Ошибка HTTP") && ex.TargetSite?.Name != nameof(ParseLoginResponse))
             {
                 stopwatch.Stop();
                 AppDebugLog.ApiFailure("POST", fullUrl, stopwatch.ElapsedMilliseconds, ex);

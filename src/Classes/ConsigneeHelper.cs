@@ -330,7 +330,7 @@ namespace Электронная_Фармация.Classes
         /// <summary>Переносит корзину грузополучателя из TempOrderItems в прайс-лист.</summary>
         public static void SyncCartToPriceList(string consigneeName)
         {
-            var filter = (consigneeName ?? string.Empty).Trim().Replace("'", "''");
+            var filter = (consigneeName ?? string.Empty).Trim();
             using (var connection = new SQLiteConnection(AppConfig.SqliteConnectionString))
             {
                 connection.Open();

@@ -329,9 +329,8 @@ values
         }
 
         /// <summary>
-        /// Accepts both "12.5" and "12,5". Note that "1,234" under the invariant culture parses as
-        /// a thousands group, 1234, before the comma replacement is ever reached. Returns 0 when
-        /// nothing parses.
+        /// Accepts both "12.5" and "12,5": a comma is read as the decimal separator, not as a
+        /// thousands group. Returns 0 when nothing parses.
         /// </summary>
         private static decimal SafeDecimal(object value)
         {
@@ -340,7 +339,7 @@ values
             string raw = value.ToString()?.Trim();
             if (string.IsNullOrWhiteSpace(raw))
                 return 0;
-            if (decimal.TryParse(raw, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal dec))
+            if (decimal.TryParse(raw, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out decimal dec))
                 return dec;
 
             raw = raw.Replace(',', '.');

@@ -134,10 +134,11 @@ namespace Электронная_Фармация.Classes
                 splitContainer.Panel2.BackColor = theme.BackgroundPrimary;
             }
             else if ((control is Panel || control is UserControl || control is TableLayoutPanel)
-                && control.Tag as string != "keep-bg")
+                && control.Tag as string != "keep-bg" && !(control is SplitterPanel && control.Tag == null))
             {
-                // The Tag string picks the background role; an untagged or unknown tag gets the
-                // secondary background.
+                // The Tag string picks the background role; an untagged control or an unknown tag
+                // gets the secondary background. Untagged split panels keep the colour their split
+                // container gave them.
                 var tag = control.Tag as string;
                 if (tag == "chrome-child")
                 {

@@ -302,7 +302,8 @@ create table if not exists [OrderItems] (
                     command.ExecuteNonQuery();
 
                     // Миграция TempOrderItems: если колонка ConsigneeName
-                    // отсутствует ИЛИ id_PriceList_Item не является PK —
+                    // отсутствует ИЛИ id_PriceList_Item не второй в ключе
+                    // (ConsigneeName, id_PriceList_Item) —
                     // пересоздаём таблицу, перенося данные с получателем
                     // по умолчанию.
                     bool hasConsigneeNameColumn = false;
@@ -330,7 +331,7 @@ create table if not exists [OrderItems] (
                                 hasConsigneeNameColumn = true;
                             }
                             if (string.Equals(columnName, "id_PriceList_Item", StringComparison.OrdinalIgnoreCase)
-                                && columnPkPosition == 1)
+                                && columnPkPosition == 2)
                             {
                                 hasIdPriceListPk = true;
                             }

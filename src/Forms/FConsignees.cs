@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Электронная_Фармация.Classes;
 using Электронная_Фармация.Properties;
@@ -83,11 +84,11 @@ order by [ConsigneesUseAsDefault] desc, [ConsigneesName]";
                 {
                     if (dgvConsignees.DataSource is DataTable tbl)
                     {
-                        // Quotes are doubled so a name containing an apostrophe cannot break the
-                        // RowFilter expression; the like pattern matches the name anywhere, not
-                        // only at its start.
+                        // Quotes are doubled and the like wildcards *, % and brackets are enclosed in
+                        // brackets, so typed text cannot break the RowFilter expression; the like
+                        // pattern matches the name anywhere, not only at its start.
                         tbl.DefaultView.RowFilter = "[Наименование] like '%"
-                            + txtInteractiveShowMeConsignees.Text.Replace("'", "''") + "%'";
+                            + Regex.Replace(txtInteractiveShowMeConsignees.Text, @"[\[\]*%]", "[$0]").Replace("'", "''") + "%'";
                         // If the filter matches nothing, the table is reloaded from the database,
                         // which also drops the filter and shows every row again.
                         if (dgvConsignees.Rows.Count == 0)

@@ -183,8 +183,10 @@ namespace Электронная_Фармация.Forms
 
         private void RebuildParamEditors(string[] parameters)
         {
-            // Old boxes are removed together with the dictionary entries, so values can't be read
-            // from editors that are no longer shown.
+            // Old boxes are removed and disposed together with the dictionary entries, so values
+            // can't be read from editors that are no longer shown.
+            foreach (Control oldEditor in panelParams.Controls.Cast<Control>().ToList())
+                oldEditor.Dispose();
             panelParams.Controls.Clear();
             _paramBoxes.Clear();
             if (parameters == null || parameters.Length == 0)

@@ -40,7 +40,7 @@ namespace Электронная_Фармация.HelpForms
                 var loginData = new LoginRequest
                 {
                     Username = strLogin,
-                    Password = strPassword.Trim()
+                    Password = strPassword
                 };
 
                 var api = new ApiClient(AppConfig.NormalizeApiBaseUrl(apiUrl));

@@ -58,6 +58,7 @@ namespace Электронная_Фармация.HelpForms
             // #2 Фильтр по наименованию товара из поля txtBoxGoodFromOrders
             string join = string.Empty;
             string goodPattern = null;
+            string moreFilters = _moreFilters;
             // "Товар" is the placeholder text, so an empty box and the placeholder both mean no
             // product filter.
             if (ParentOrder.txtGoodFromOrders.Text != string.Empty & ParentOrder.txtGoodFromOrders.Text != "Товар")
@@ -73,7 +74,7 @@ namespace Электронная_Фармация.HelpForms
                 goodPattern = "%" + filterGood + "%";
                 // The join with OrderItems gives one row per matching item, and grouping by order
                 // number folds these into one row per order.
-                _moreFilters = _moreFilters + " group by o.OrderNumber";
+                moreFilters = moreFilters + " group by o.OrderNumber";
             }
             else
             {
@@ -97,7 +98,7 @@ from Orders as o
 inner join Consignees consign on consign.codeConsignees = o.codeConsignees
 inner join Suppliers supp on supp.codeSuppliers = o.codeSuppliers
 " + join + "\r\n" + Tabfilter + @"
-" + _moreFilters + @"
+" + moreFilters + @"
 order by [OrderDate] asc";
 
             using (SQLiteConnection sqlCon = new SQLiteConnection(dbFilePath))
@@ -196,6 +197,7 @@ delete from Orders where OrderNumber = @orderNumber
                             DB.Close();
                         }
                     }
+                    loadOrderList();
                 }
             }
         }

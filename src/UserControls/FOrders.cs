@@ -495,7 +495,7 @@ END) <= '" + dateTo + @"'
                     }
                     else
                     {
-                        dgvOrderItems.DataSource = null;
+                        dataGridView1.DataSource = null;
                     }
 
                 }
@@ -605,29 +605,29 @@ order by SupplierName asc";
             // condition.
             txtGoodFromOrders.Text = "Товар";
             filter = string.Empty;
-            LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+            ApplyOrderFilters();
         }
 
         private void dtpDateFrom_ValueChanged(object sender, EventArgs e)
         {
-            LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+            ApplyOrderFilters();
         }
 
         private void dtpDateTo_ValueChanged(object sender, EventArgs e)
         {
-            LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+            ApplyOrderFilters();
         }
 
         private void dtpDateTo_KeyPress(object sender, KeyPressEventArgs e)
         {
             if (e.KeyChar == (char)Keys.Enter)
-                LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+                ApplyOrderFilters();
         }
 
         private void dtpDateFrom_KeyPress(object sender, KeyPressEventArgs e)
         {
             if (e.KeyChar == (char)Keys.Enter)
-                LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+                ApplyOrderFilters();
         }
 
         private void comboSuppliers_SelectionChangeCommitted(object sender, EventArgs e)
@@ -651,7 +651,7 @@ order by SupplierName asc";
                 this.filter += @"
 and Id_Order in (select Id_Order from OrderItems where DrugName like '%" + txtGoodFromOrders.Text.Replace("'", "''") + @"%')
 ";
-                LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+                ApplyOrderFilters();
             }
         }
 
@@ -795,7 +795,7 @@ where [id_order] = @id_order
                 this.filter += @"
 and OrderNumber like '%" + txtOrderNumberFilter.Text.Replace("'", "''") + @"%'
 ";
-                LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+                ApplyOrderFilters();
             }
         }
 
@@ -821,7 +821,7 @@ and OrderNumber like '%" + txtOrderNumberFilter.Text.Replace("'", "''") + @"%'
             // single filter string.
             txtOrderNumberFilter.Text = "Номер заказа";
             filter = string.Empty;
-            LoadOrders(dtpDateFrom.Value.ToString("yyyy-MM-dd"), dtpDateTo.Value.ToString("yyyy-MM-dd"), filter);
+            ApplyOrderFilters();
         }
 
         private void btnAddComment_Click(object sender, EventArgs e)

@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 using Электронная_Фармация.Classes;
 using Elfisa.UI.Controls;
 using System.Threading.Tasks;
@@ -614,7 +615,7 @@ where ii.idInvoice = @invoiceId;";
             {
                 if (dgvInvoice.Rows.Count > 0)
                 {
-                    (this.dgvInvoice.DataSource as DataTable).DefaultView.RowFilter = $"[Номер] like '%" + txtInvoiceNumber.Text.Replace("'", "''") + $"%'";
+                    (this.dgvInvoice.DataSource as DataTable).DefaultView.RowFilter = $"[Номер] like '%" + Regex.Replace(txtInvoiceNumber.Text, @"[\[\]*%]", "[$0]").Replace("'", "''") + $"%'";
                     // When the in-memory filter leaves no rows, the list is re-queried from the
                     // database with the SQL filters.
                     if (dgvInvoice.Rows.Count == 0)

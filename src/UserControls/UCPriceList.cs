@@ -1440,6 +1440,8 @@ where [ConsigneeName] = '" + (_WorkWithConsignee ?? string.Empty).Replace("'", "
 group by [SupplierName]
 ";
 
+            foreach (TabPage oldPage in tabOrderItems.TabPages.Cast<TabPage>().ToList())
+                oldPage.Dispose();
             tabOrderItems.TabPages.Clear();
             loadSupplierTabs(string.Empty);
 
@@ -1448,10 +1450,13 @@ group by [SupplierName]
                 try
                 {
                     connectionSQLite.Open();
-                    SQLiteDataReader reader = new SQLiteCommand(sqlText, connectionSQLite).ExecuteReader();
-                    while (reader.Read())
+                    using (var command = new SQLiteCommand(sqlText, connectionSQLite))
+                    using (SQLiteDataReader reader = command.ExecuteReader())
                     {
-                        loadSupplierTabs(reader.GetString(0));
+                        while (reader.Read())
+                        {
+                            loadSupplierTabs(reader.GetString(0));
+                        }
                     }
                 }
                 catch (Exception error)
@@ -1676,11 +1681,13 @@ BestBefore  = @BestBefore
                 {
                     cn.Open();
 
-                    string countOfItemsInOrder = @"select count(GoodCode) from TempOrderItems where OrderedCountItems > 0";
-                    string sumOfOrder = @"select sum(SumOrderedItems) from TempOrderItems where OrderedCountItems > 0";
+                    string countOfItemsInOrder = @"select count(GoodCode) from TempOrderItems where OrderedCountItems > 0 and ConsigneesName = @ItemConsigner";
+                    string sumOfOrder = @"select sum(SumOrderedItems) from TempOrderItems where OrderedCountItems > 0 and ConsigneesName = @ItemConsigner";
 
                     SQLiteCommand GetCountOfItems = new SQLiteCommand(countOfItemsInOrder, cn);
                     SQLiteCommand GetSumOfOrder = new SQLiteCommand(sumOfOrder, cn);
+                    GetCountOfItems.Parameters.AddWithValue("@ItemConsigner", _WorkWithConsignee ?? string.Empty);
+                    GetSumOfOrder.Parameters.AddWithValue("@ItemConsigner", _WorkWithConsignee ?? string.Empty);
 
                     countOfItemsInOrder = Convert.ToString(GetCountOfItems.ExecuteScalar());
                     sumOfOrder = Convert.ToString(GetSumOfOrder.ExecuteScalar());
@@ -1778,12 +1785,12 @@ values
 update PriceList set 
 [CountIWantBuy] = null,
 [SumIWantBuy] = null
-from (select GoodCode, GoodName, SupplierName, SupplierPrice from TempOrderItems) as tempOrder
+from (select GoodCode, GoodName, SupplierName, SupplierPrice from TempOrderItems where ConsigneesName = @ItemConsigner) as tempOrder
 where
 tempOrder.GoodCode = PriceList.GoodCode
 and tempOrder.GoodName = PriceList.GoodName
 ";
-            string sqlDeleteAllItemsInTempOrder = @"delete from TempOrderItems";
+            string sqlDeleteAllItemsInTempOrder = @"delete from TempOrderItems where ConsigneesName = @ItemConsigner";
 
             using (var cn = new SQLiteConnection(connectionString))
             {
@@ -1793,6 +1800,8 @@ and tempOrder.GoodName = PriceList.GoodName
 
                     SQLiteCommand UpdatePriceListCountIWantBuy = new SQLiteCommand(sqlUpdatePriceListCountIWantBuy, cn);
                     SQLiteCommand DeleteAllItemsInTempOrder = new SQLiteCommand(sqlDeleteAllItemsInTempOrder, cn);
+                    UpdatePriceListCountIWantBuy.Parameters.AddWithValue("@ItemConsigner", _WorkWithConsignee ?? string.Empty);
+                    DeleteAllItemsInTempOrder.Parameters.AddWithValue("@ItemConsigner", _WorkWithConsignee ?? string.Empty);
 
                     UpdatePriceListCountIWantBuy.ExecuteNonQuery();
                     DeleteAllItemsInTempOrder.ExecuteNonQuery();
@@ -2004,7 +2013,7 @@ and tempOrder.GoodName = PriceList.GoodName
                         if (TryReadInt32(item.Cells[9].Value, out var zeroValue) && zeroValue == 0)
                         {
                             var i = item.Index;
-                            deleteGood(i, idPriceListItem);
+                            deleteGood(i, item.Cells[11].Value?.ToString() ?? string.Empty);
                         }
                     }
                 }
@@ -2537,9 +2546,10 @@ and SumOrderedItems = @SumOrderedItems";
 
                             MessageBox.Show(string.Format("{0} \n{1}", DatePriceList, PriceListDateFromSupplier));
 
-                            _ = Convert.ToDateTime(DatePriceList) > PriceListDateFromSupplier;
+                            if (!(Convert.ToDateTime(DatePriceList) > PriceListDateFromSupplier))
+                                continue;
 
-                            var sqlInsert = @"insert into PriceList (PriceListDate, GoodCode, GoodName, ProducerName, SupplierName, BestBefore, JNVLS, PriceReestr, AvaibleCount, PriceSupplierWithNDS, NDS , Marked)
+                            var sqlInsert = @"insert into PriceList (PriceListDate, GoodCode, GoodName, ProducerName, SupplierName, BestBefore, JNVLS, PriceReestr, AvaibleCount, PriceSupplierWithNDS, Country, NDS , ProducerPrice, Marked)
                                     values (@DatePriceList, @GoodCode, @GoodName, @ProducerName, '3', @BestBefore, @JNVLS, @PriceInRegister, @AvaibleCount, @SupplierPriceSansTax, @Country, @NDS, @ProducerPrice, @Marked)
                                     ";
                             MessageBox.Show(sqlInsert);
@@ -2561,7 +2571,10 @@ and SumOrderedItems = @SumOrderedItems";
                             insertCommand.ExecuteNonQuery();
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ToastNotification.ShowError("Ошибка импорта прайс-листа: " + ex.Message);
+                    }
                 }
             }
         }
@@ -2589,14 +2602,14 @@ and SumOrderedItems = @SumOrderedItems";
         /// </summary>
         private void numericPercent_ValueChanged(object sender, EventArgs e)
         {
-            if (!_suppressMarkupPersist)
-            {
-                PersistClientMarkupPercent();
-            }
-
             if (numericPercent.Value != _percentageAsDefault)
             {
                 checkUsePercentageAsDefault.Checked = false;
+            }
+
+            if (!_suppressMarkupPersist)
+            {
+                PersistClientMarkupPercent();
             }
 
             ShowMePriceWithMarkupPercentForSelectedGood();
