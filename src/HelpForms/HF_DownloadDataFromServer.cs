@@ -102,8 +102,8 @@ namespace Электронная_Фармация.HelpForms
                 SetOverallProgress(DownloadPhaseEnd, "Подготовка таблицы...");
                 var buildProgress = new Progress<CountProgress>(p =>
                 {
-                    int p2 = MapPhasePercent(p.Current, p.Total, DownloadPhaseEnd, BuildPhaseEnd);
-                    SetOverallProgress(p2, $"Обработка: {p.Current} / {p.Total} ({PercentOf(p.Current, p.Total)}%)");
+                    int percent = MapPhasePercent(p.Current, p.Total, DownloadPhaseEnd, BuildPhaseEnd);
+                    SetOverallProgress(percent, $"Обработка: {p.Current} / {p.Total} ({PercentOf(p.Current, p.Total)}%)");
                 });
                 // Building and saving run on the thread pool; Progress<T> was created on the UI
                 // thread, so its callbacks come back through that thread's context.
@@ -112,8 +112,8 @@ namespace Электронная_Фармация.HelpForms
                 SetOverallProgress(BuildPhaseEnd, "Сохранение в локальную базу...");
                 var saveProgress = new Progress<CountProgress>(p =>
                 {
-                    int p2 = MapPhasePercent(p.Current, p.Total, BuildPhaseEnd, SavePhaseEnd);
-                    SetOverallProgress(p2, $"Сохранение: {p.Current} / {p.Total} ({PercentOf(p.Current, p.Total)}%)");
+                    int percent = MapPhasePercent(p.Current, p.Total, BuildPhaseEnd, SavePhaseEnd);
+                    SetOverallProgress(percent, $"Сохранение: {p.Current} / {p.Total} ({PercentOf(p.Current, p.Total)}%)");
                 });
                 await Task.Run(() => SavePriceTable(tablePrice, saveProgress));
 
@@ -361,8 +361,8 @@ namespace Электронная_Фармация.HelpForms
             // only the byte count is updated.
             if (transfer.TotalBytes.HasValue && transfer.TotalBytes.Value > 0)
             {
-                int base2 = MapPhasePercent(transfer.BytesReceived, transfer.TotalBytes.Value, 3, DownloadPhaseEnd);
-                SetOverallProgress(base2, $"Скачивание: {FormatBytes(transfer.BytesReceived)} / {FormatBytes(transfer.TotalBytes.Value)} ({transfer.Percent}%)");
+                int percent = MapPhasePercent(transfer.BytesReceived, transfer.TotalBytes.Value, 3, DownloadPhaseEnd);
+                SetOverallProgress(percent, $"Скачивание: {FormatBytes(transfer.BytesReceived)} / {FormatBytes(transfer.TotalBytes.Value)} ({transfer.Percent}%)");
             }
             else
             {

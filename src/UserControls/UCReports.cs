@@ -275,10 +275,10 @@ namespace Электронная_Фармация.UserControls
             {
                 // These checks go by the column names added in the switch above. Renaming a column
                 // there drops its number format, right alignment and width here.
-                bool num = c.Name == "Сумма" || c.Name == "Кол-во" || c.Name == "Позиций" || c.Name == "Заказов";
+                bool isNumeric = c.Name == "Сумма" || c.Name == "Кол-во" || c.Name == "Позиций" || c.Name == "Заказов";
                 if (c.Name == "Сумма") c.DefaultCellStyle.Format = "N2";
                 if (c.Name == "Кол-во") c.DefaultCellStyle.Format = "N3";
-                if (num) { c.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                if (isNumeric) { c.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
                            c.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
                            c.HeaderCell.Style.Padding = new Padding(0, 0, 6, 0); }
                 // FillWeight values are relative shares under Fill mode. A 150 column gets about
