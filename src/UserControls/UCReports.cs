@@ -279,8 +279,8 @@ namespace Электронная_Фармация.UserControls
                 if (c.Name == "Сумма") c.DefaultCellStyle.Format = "N2";
                 if (c.Name == "Кол-во") c.DefaultCellStyle.Format = "N3";
                 if (isNumeric) { c.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-                           c.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
-                           c.HeaderCell.Style.Padding = new Padding(0, 0, 6, 0); }
+                                 c.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleRight;
+                                 c.HeaderCell.Style.Padding = new Padding(0, 0, 6, 0); }
                 // FillWeight values are relative shares under Fill mode. A 150 column gets about
                 // twice the width of a 75 one.
                 if (c.Name == "Позиций" || c.Name == "Заказов") c.FillWeight = 45f;
